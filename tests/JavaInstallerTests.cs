@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using SAFETools;
+using Xunit;
+
+// Each test runs in its own folder, which holds Java.cab (if any) and the tool volume vol/.
+public class JavaInstallerTests : IDisposable
+{
+    readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+    readonly string volume;
+
+    public JavaInstallerTests()
+    {
+        volume = Path.Combine(folder, "vol") + Path.DirectorySeparatorChar;
+        Directory.CreateDirectory(volume);
+        Environment.CurrentDirectory = folder;
+    }
+
+    public void Dispose()
+    {
+        Environment.CurrentDirectory = Path.GetTempPath();
+        Directory.Delete(folder, true);
+    }
+
+    [Fact]
+    public void InstallsTheCabinetsFoldersOntoTheVolume()
+    {
+        var places = new Dictionary<string, string>
+        {
+            { "Java/bin/java.exe", "Java/bin/java.exe" },
+            { "Java/release", "Java/release" },
+            { "Reg/java.reg", "mount/Java/reg/java.reg" },
+            { "System/msvcr.dll", "mount/Java/system/msvcr.dll" },
+        };
+        foreach (string file in places.Keys)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine("in", file)));
+            File.WriteAllText(Path.Combine("in", file), file);
+        }
+        var gcab = new ProcessStartInfo("gcab", "-c ../Java.cab " + string.Join(" ", places.Keys));
+        gcab.WorkingDirectory = Path.Combine(folder, "in");
+        gcab.UseShellExecute = false;
+        Process.Start(gcab).WaitForExit();
+
+        Assert.True(JavaInstaller.installJava(volume));
+        foreach (var place in places)
+        {
+            Assert.Equal(place.Key, File.ReadAllText(volume + place.Value));
+        }
+        Assert.True(Directory.Exists(volume + "mount/Java/needed"));
+        Assert.False(Directory.Exists("Temp"));
+    }
+
+    [Fact]
+    public void WithoutACabinetShowsTheDialogAndRemovesTheFolders()
+    {
+        int closed = 0;
+        var timer = new Timer { Interval = 200 };
+        timer.Tick += delegate
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+            {
+                form.Close();
+                closed++;
+            }
+        };
+        timer.Start();
+        bool installed = JavaInstaller.installJava(volume);
+        timer.Stop();
+
+        Assert.False(installed);
+        Assert.True(closed > 0);
+        AssertFoldersRemoved();
+    }
+
+    [Fact]
+    public void AJavaCabThatIsNoCabinetFailsAndRemovesTheFolders()
+    {
+        File.WriteAllText("Java.cab", "not a cabinet");
+
+        Assert.False(JavaInstaller.installJava(volume));
+        AssertFoldersRemoved();
+    }
+
+    void AssertFoldersRemoved()
+    {
+        Assert.False(Directory.Exists("Temp"));
+        Assert.False(Directory.Exists(volume + "Java"));
+        Assert.False(Directory.Exists(volume + "mount/Java"));
+    }
+}
