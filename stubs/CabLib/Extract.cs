@@ -1,7 +1,6 @@
 // Stand-in for the outside CabLib cabinet library, with only the members that JavaInstaller uses.
 // IsFileCabinet checks the cabinet signature; ExtractFile hands the extraction to Debian's cabextract,
 // keeping the folders inside the cabinet. The events exist but are never raised.
-using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
