@@ -44,7 +44,9 @@ public class JavaInstallerTests : IDisposable
         var gcab = new ProcessStartInfo("gcab", "-c ../Java.cab " + string.Join(" ", places.Keys));
         gcab.WorkingDirectory = Path.Combine(folder, "in");
         gcab.UseShellExecute = false;
-        Process.Start(gcab).WaitForExit();
+        Process making = Process.Start(gcab);
+        making.WaitForExit();
+        Assert.Equal(0, making.ExitCode); // else no Java.cab, and the dialog would block the test
 
         Assert.True(JavaInstaller.installJava(volume));
         foreach (var place in places)
