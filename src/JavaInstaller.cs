@@ -34,14 +34,16 @@ namespace SAFETools
 
 
             //make folders where needed 
-            if (!Directory.Exists(javaFolder))
+            bool javaIsNew = !Directory.Exists(javaFolder);
+            if (javaIsNew)
             {
                 Directory.CreateDirectory(javaFolder); //create java folder
             }
 
             // The subfolders are made only when mount\Java is new; copyFiles creates any missing
             // destination itself, so the reg and system copies still work.
-            if (!Directory.Exists(mountFolder))
+            bool mountIsNew = !Directory.Exists(mountFolder);
+            if (mountIsNew)
             {
                 //create mount folders
                 Directory.CreateDirectory(mountFolder);
@@ -92,10 +94,17 @@ namespace SAFETools
             {
                 //clean up folders on error and delete temp folder
                 Directory.Delete(tempFolder, true);
-                // Failure removes the whole Java and mount folders, including anything that was in
-                // them before this call.
-                Directory.Delete(javaFolder, true);
-                Directory.Delete(mountFolder, true);
+                // Failure removes the Java and mount folders only when this call made them, so an
+                // earlier install stays.
+                if (javaIsNew)
+                {
+                    Directory.Delete(javaFolder, true);
+                }
+
+                if (mountIsNew)
+                {
+                    Directory.Delete(mountFolder, true);
+                }
             }
 
             return result; //return success of failure of the cabinet extraction
@@ -136,7 +145,10 @@ namespace SAFETools
                 {
                     if (Directory.Exists(source))
                     {
-                        copyFiles(source, destPath + Path.GetFileName(source));
+                        if (!copyFiles(source, destPath + Path.GetFileName(source)))
+                        {
+                            return false;
+                        }
                     }
                     else
                     {

@@ -55,10 +55,26 @@ public class JavaInstallerTests : IDisposable
         }
         Assert.True(Directory.Exists(volume + "mount/Java/needed"));
         Assert.False(Directory.Exists("Temp"));
+
+        // A nested folder that cannot be copied fails the install.
+        Directory.Delete(volume + "Java/bin", true);
+        File.WriteAllText(volume + "Java/bin", "in the way");
+        bool installed;
+        Assert.Equal(1, InstallClosingDialogs(out installed));
+        Assert.False(installed);
     }
 
     [Fact]
     public void WithoutACabinetShowsTheDialogAndRemovesTheFolders()
+    {
+        bool installed;
+        Assert.True(InstallClosingDialogs(out installed) > 0);
+        Assert.False(installed);
+        AssertFoldersRemoved();
+    }
+
+    // Runs the install, closing each dialog it shows; returns how many were closed.
+    int InstallClosingDialogs(out bool installed)
     {
         int closed = 0;
         var timer = new Timer { Interval = 200 };
@@ -71,12 +87,9 @@ public class JavaInstallerTests : IDisposable
             }
         };
         timer.Start();
-        bool installed = JavaInstaller.installJava(volume);
+        installed = JavaInstaller.installJava(volume);
         timer.Stop();
-
-        Assert.False(installed);
-        Assert.True(closed > 0);
-        AssertFoldersRemoved();
+        return closed;
     }
 
     [Fact]
@@ -86,6 +99,15 @@ public class JavaInstallerTests : IDisposable
 
         Assert.False(JavaInstaller.installJava(volume));
         AssertFoldersRemoved();
+
+        // An earlier install on the volume stays.
+        Directory.CreateDirectory(volume + "Java");
+        Directory.CreateDirectory(volume + "mount/Java/reg");
+        File.WriteAllText(volume + "Java/release", "earlier");
+        File.WriteAllText(volume + "mount/Java/reg/java.reg", "earlier");
+        Assert.False(JavaInstaller.installJava(volume));
+        Assert.Equal("earlier", File.ReadAllText(volume + "Java/release"));
+        Assert.Equal("earlier", File.ReadAllText(volume + "mount/Java/reg/java.reg"));
     }
 
     void AssertFoldersRemoved()
