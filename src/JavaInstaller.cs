@@ -115,9 +115,9 @@ namespace SAFETools
         /// <Summary>
         /// copies the contents of the source path to the destination directory
         /// </Summary>
-        /// <param "toolPath">The source directory to be copied</param>
+        /// <param "sourcePath">The source directory to be copied</param>
         /// <param "destPath">destination to copy to </param>
-        private static bool copyFiles(string toolPath, string destPath)
+        private static bool copyFiles(string sourcePath, string destPath)
         {
             bool functionReturnValue = false;
             try
@@ -137,7 +137,7 @@ namespace SAFETools
 
 
                 //array will contain getFileSystemEntires from the path specified
-                string[] sourceArray = Directory.GetFileSystemEntries(toolPath);
+                string[] sourceArray = Directory.GetFileSystemEntries(sourcePath);
 
 
                 //now get everything files adn folders in this recursively
